@@ -7,6 +7,13 @@ public class JobsTests {
 	static PlayerControls Player { get { return PlayerControls.instance; } }
 	static BallBehavior Ball { get { return BallBehavior.instance; } }
 
+	// The cover, a key, the court, and the ball in the player's hand.
+	static void TipOff(){
+		Game.Start();
+		Game.Run(1, KeyCode.Space);
+		Game.Run(80);
+	}
+
 	[Fact]
 	public void CoverThenCourtThenTipOff(){
 		Game.Start();
@@ -15,5 +22,20 @@ public class JobsTests {
 		Game.Run(75);
 		Assert.True(Player.hasBall);
 		Assert.Equal(Player.leftArm, Ball.attachedTrans);
+	}
+
+	[Fact]
+	public void ShotHoldsWhileSpaceIsHeldThenScores(){
+		TipOff();
+		Game.Run(30, KeyCode.Space);
+		Assert.Equal(Player.leftArm, Ball.attachedTrans);
+		Assert.True(Player.leftArm.localPosition.y > 1);
+		Game.Run(10);
+		Assert.Null(Ball.attachedTrans);
+		Assert.True(Ball.transform.position.x < -12);
+		Assert.True(NPCBehavior.instance.transform.position.y > 5);
+		Game.Run(70);
+		Assert.Equal(1, Ball.score);
+		Assert.False(Ball.GetComponent<Rigidbody>().isKinematic);
 	}
 }

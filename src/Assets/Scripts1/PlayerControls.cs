@@ -350,6 +350,7 @@ public class PlayerControls : MonoBehaviour
         StartCoroutine(ShootAction());
         myMS = MoveState.frozen;
         midShot = true;
+        cueingShot = true;
     }
 
     void EndShot()
