@@ -1,6 +1,5 @@
 // The engine's part of the game: the two scenes as the editor held them (scene 0 the cover,
 // scene 1 the court), and frames run with the keys held in each.
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 

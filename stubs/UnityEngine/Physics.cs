@@ -35,12 +35,13 @@ namespace UnityEngine {
 
 		internal static void Step(){
 			List<Collider> cols = Engine.Live<Collider>().Where(c => c.enabled).ToList();
+			List<Collider> walls = cols.Where(c => c.GetComponentInParent<Rigidbody>() == null).ToList();
 			foreach(Rigidbody body in Engine.Live<Rigidbody>().Where(b => !b.isKinematic)){
 				body.velocity += new Vector3(0, gravity * Time.deltaTime, 0);
 				body.transform.position += body.velocity * Time.deltaTime;
 				Collider own = body.GetComponent<Collider>();
 				if(own != null && own.enabled)
-					foreach(Collider wall in cols.Where(c => c.GetComponentInParent<Rigidbody>() == null))
+					foreach(Collider wall in walls)
 						PushOut(body, own, wall);
 			}
 			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
