@@ -90,7 +90,7 @@ public static class Game {
 		npcBehavior.minDistToMove = 1;
 		npcBehavior.flatHoopPos = new Vector3(hoop.x, 0, hoop.z);
 		npcBehavior.CenterSpot = new Vector3(0, 1, 0);
-		npcBehavior.chaseSpeed = -0.1f;
+		npcBehavior.chaseSpeed = 0.1f;
 		npcBehavior.pickUpDist = 1;
 		npcBehavior.targetLocs = new[] { new Vector3(-26, 1, 6), new Vector3(-26, 1, -6), new Vector3(-22, 1, 0) };
 		player.npcPos = npc.transform;

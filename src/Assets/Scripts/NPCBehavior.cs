@@ -137,7 +137,7 @@ public class NPCBehavior : MonoBehaviour {
 	Vector3 PosTowardNoY(){
 		Vector3 startPos = transform.position;
 		float startY = startPos.y;
-		Vector3 towards =  transform.position-BallBehavior.instance.transform.position;
+		Vector3 towards =  BallBehavior.instance.transform.position-transform.position;
 		towards = towards.normalized;
 		Vector3 pretendPos = startPos+towards*chaseSpeed;
 		return new Vector3(pretendPos.x,startY,pretendPos.z);
