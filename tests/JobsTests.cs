@@ -157,8 +157,13 @@ public class JobsTests {
 		Assert.Contains(Npc.targetLocs, spot => Vector3.Distance(spot, Npc.transform.position) < 0.5f);
 		RunUntil(() => Ball.score == 1);
 		Assert.Equal(1, Ball.score);
-		Game.Run(300);
+		for(int i = 0; i < 300; i++){
+			Game.Run(1);
+			Assert.NotEqual(NPCBehavior.MoveState.moving, Npc.myMoveState);
+		}
 		Assert.True(Vector3.Distance(Npc.CenterSpot, Npc.transform.position) < 0.5f);
+		// Back at the center it can block again.
+		Assert.All(Npc.allCols, col => Assert.True(col.enabled));
 	}
 
 	[Fact]

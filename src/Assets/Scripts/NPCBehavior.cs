@@ -240,7 +240,7 @@ public class NPCBehavior : MonoBehaviour {
 	}
 
 	void MoveToSpot(Vector3 spot){
-		myMoveState = MoveState.moving;
+		myMoveState = MoveState.idle;
 		myAnim.SetTrigger("StartMoving");
 		StartCoroutine(RunToSpot(spot));
 	}
@@ -350,9 +350,9 @@ public class NPCBehavior : MonoBehaviour {
 		}
 	}
 	IEnumerator Shoot(Transform hand){
-		DisableCols();
 		if(!hasBall)
 			yield break;
+		DisableCols();
 		while(dribbling)
 			yield return null;
 		float startAngle = transform.eulerAngles.z;
