@@ -130,7 +130,10 @@ public class JobsTests {
 		Game.Run(1, KeyCode.Space);
 		Game.Run(300);
 		Game.Run(1, KeyCode.Space);
-		Game.Run(25);
+		Game.Run(10);
+		// Space again while bending starts no second bend.
+		Game.Run(1, KeyCode.Space);
+		Game.Run(14);
 		AssertAngle(-60, Player.torso.localEulerAngles.x);
 		Game.Run(40);
 		AssertAngle(0, Player.torso.localEulerAngles.x, 10);
@@ -138,6 +141,9 @@ public class JobsTests {
 		WalkToBall();
 		// Without the ball, the player turns to it.
 		AssertAngle(Yaw(Player.transform.position, Ball.transform.position) + 90, Player.transform.localEulerAngles.y);
+		Game.Run(1, KeyCode.Space);
+		Game.Run(30);
+		// Nor does Space shoot before the player has come back up.
 		Game.Run(1, KeyCode.Space);
 		Game.Run(60);
 		Assert.True(Player.hasBall);

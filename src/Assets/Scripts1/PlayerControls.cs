@@ -186,7 +186,7 @@ public class PlayerControls : MonoBehaviour
 				DribbleStart();
 			}
 
-			if (hasBall && Input.GetKeyDown(KeyCode.Space))
+			if (hasBall && !pickingUp && Input.GetKeyDown(KeyCode.Space))
 			{            
 				
 					if (myOffDef == OffDef.offense)
@@ -199,7 +199,7 @@ public class PlayerControls : MonoBehaviour
 					}
 				   			
 			}
-			else if (!hasBall && Input.GetKeyDown(KeyCode.Space))
+			else if (!hasBall && !pickingUp && Input.GetKeyDown(KeyCode.Space))
 			{PickUp();}
         }
         if (Input.GetKeyDown(KeyCode.R))
@@ -394,7 +394,7 @@ public class PlayerControls : MonoBehaviour
         while (cueingShot)
         {yield return null;}
 
-        BallBehavior.instance.ShootPlayer(framesRun/maxFramesRun);
+        BallBehavior.instance.ShootPlayer((float)framesRun/maxFramesRun);
         NPCBehavior.instance.GoForBlock();
         hasBall = false;
 
