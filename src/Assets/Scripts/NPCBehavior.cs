@@ -184,7 +184,7 @@ public class NPCBehavior : MonoBehaviour {
 
 		float rightArmStartPos = rightArm.localPosition.y;
 		float rAP = 0;
-		float rightARmStartAngle = rightArm.eulerAngles.z;
+		float rightArmStartAngle = rightArm.eulerAngles.z;
 		float rightArmTargAngle = 210;
 		float rAA = 0;
 
@@ -201,7 +201,7 @@ public class NPCBehavior : MonoBehaviour {
 
 			rAP = Mathf.Lerp(rightArmStartPos,rightArmStartPos+armMoveDist,t);
 			SetPosY(rAP,rightArm);
-			rAA = Mathf.LerpAngle(rightARmStartAngle,rightArmTargAngle,t);
+			rAA = Mathf.LerpAngle(rightArmStartAngle,rightArmTargAngle,t);
 			SetAngleZ(rAA,rightArm);
 
 			//gets higher as time goes on
@@ -225,7 +225,7 @@ public class NPCBehavior : MonoBehaviour {
 
 			rAP = Mathf.Lerp(rightArmStartPos+armMoveDist,rightArmStartPos,t);
 			SetPosY(rAP,rightArm);
-			rAA = Mathf.LerpAngle(rightArmTargAngle,rightARmStartAngle,t);
+			rAA = Mathf.LerpAngle(rightArmTargAngle,rightArmStartAngle,t);
 			SetAngleZ(rAA,rightArm);
 			yield return null;
 		}
