@@ -217,7 +217,7 @@ public class PlayerControls : MonoBehaviour
     {
         StartCoroutine(PrepHandShakeAction());
     }
-    System.Collections.IEnumerator PrepHandShakeAction()
+    IEnumerator PrepHandShakeAction()
     {
         float startYAng = leftArm.localEulerAngles.y;
         float targYAng = 60;
@@ -388,8 +388,6 @@ public class PlayerControls : MonoBehaviour
 
             yield return null;
         }
-
-        float frameSetStart = framesRun;
 
         while (cueingShot)
         {yield return null;}
