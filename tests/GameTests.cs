@@ -1,11 +1,11 @@
-// One short test for each job in ../shared/jobs.md, played from the game's start through the
+// One short test for each thing that the game does, played from its start through the
 // example's scenes, with keys held frame by frame as a player holds them.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class JobsTests {
+public class GameTests {
 	static PlayerControls Player { get { return PlayerControls.instance; } }
 	static NPCBehavior Npc { get { return NPCBehavior.instance; } }
 	static BallBehavior Ball { get { return BallBehavior.instance; } }
